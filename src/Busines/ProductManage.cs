@@ -134,9 +134,9 @@ namespace ObmeVex.Application.Busines.ProductManage
             }
             return GetPage(pag, data, " AND p.ProductId IN (" + stock + ")", param);
         }
-        private static IEnumerable<ProductMainEntity> GetPage(Pagination pag, ReqClientGetProductListEntity data, string stock, DynamicParameters param)
+        private static IEnumerable<ProductMainEntity> GetPage(Pagination pag, ReqClientGetProductListEntity data, string filter, DynamicParameters param)
         {
-            string where = Where(data) + stock;
+            string where = Where(data) + filter;
             if (data.NewMark != 0)
             {
                 where += " AND p.NewMark = 1";
