@@ -72,15 +72,15 @@ namespace ObmeVex.Application.Cache
             //判断是否有数据权限
             if (data.FactoryId != null && data.FactoryId.Count > 0)
             {
-                currentKey = currentKey + data.FactoryId[0] + flag; //工厂Id
+                currentKey = currentKey + string.Join(",", data.FactoryId) + flag; //工厂Id
             }
             if (data.CategoryId != null && data.CategoryId.Count > 0)
             {
-                currentKey = currentKey + data.CategoryId[0] + flag; //款式Id
+                currentKey = currentKey + string.Join(",", data.CategoryId) + flag; //款式Id
             }
             if (data.GoldTypeItemId != null && data.GoldTypeItemId.Count > 0)
             {
-                currentKey = currentKey + data.GoldTypeItemId[0] + flag; //金属Id
+                currentKey = currentKey + string.Join(",", data.GoldTypeItemId) + flag; //金属Id
             }
 
             if (data.Tag != null && data.Tag.Count > 0) {
@@ -265,15 +265,15 @@ namespace ObmeVex.Application.Cache
             //判断是否有数据权限
             if (data.FactoryId != null && data.FactoryId.Count > 0)
             {
-                currentKey = currentKey + data.FactoryId[0] + flag; //工厂Id
+                currentKey = currentKey + string.Join(",", data.FactoryId) + flag; //工厂Id
             }
             if (data.CategoryId != null && data.CategoryId.Count > 0)
             { 
-                currentKey = currentKey + data.CategoryId[0] + flag; //款式Id
+                currentKey = currentKey + string.Join(",", data.CategoryId) + flag; //款式Id
             }
             if (data.GoldTypeItemId != null && data.GoldTypeItemId.Count > 0)
             {
-                currentKey = currentKey + data.GoldTypeItemId[0] + flag; //金属Id
+                currentKey = currentKey + string.Join(",", data.GoldTypeItemId) + flag; //金属Id
             }
 
             if (data.ChannelId == EnumChannel.Inlay2Id)

@@ -54,6 +54,12 @@ namespace ObmeVex.Application.Cache.Tests
             Assert.Null(result.Tag);
             AddGoldProductOfFactory3();
             Assert.Equal(2, cache.GetSearchByCache(Request("gold")).Factory.Count);
+            var one = Request("gold");
+            one.FactoryId = new List<string> { "f1" };
+            var two = Request("gold");
+            two.FactoryId = new List<string> { "f1", "f2" };
+            Assert.Single(cache.GetSearchByCache(one).Factory);
+            Assert.Equal(2, cache.GetSearchByCache(two).Factory.Count);
         }
 
         [Fact]
