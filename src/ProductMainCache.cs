@@ -112,7 +112,6 @@ namespace ObmeVex.Application.Cache
             ResClientBaseEntity rCache =  CacheFactory.Cache().GetCache<ResClientBaseEntity>(currentKey);
             if (rCache == null) {
                 //如果没有缓存
-                ProductMainBLL bll = new ProductMainBLL();
                 IEnumerable<TempProduct> TempData = bll.GetCommonData(data);
                 IEnumerable<FactoryContactEntity> factorys = bll.GetConditionFactoryByClient(data, TempData);
                 ResClientBaseEntity resClientEntity = new ResClientBaseEntity();
@@ -163,7 +162,6 @@ namespace ObmeVex.Application.Cache
 
         public ResClientBaseEntity GetNewSearch(ReqClientGetProductListEntity data) {
 
-            ProductMainBLL bll = new ProductMainBLL();
             IEnumerable<TempProduct> TempData = bll.GetCommonData(data);
             IEnumerable<FactoryContactEntity> factorys = bll.GetConditionFactoryByClient(data, TempData);
             ResClientBaseEntity resClientEntity = new ResClientBaseEntity();
@@ -215,7 +213,6 @@ namespace ObmeVex.Application.Cache
         /// </summary>
         /// <returns></returns>
         public ResGetNewGoldTypeAndCategory GetNewInlay2IdProductSearch(ReqClientGetNewProductListEntity data) {
-            ProductMainBLL bll = new ProductMainBLL();
             return new ResGetNewGoldTypeAndCategory();
         }
 
