@@ -121,8 +121,7 @@ namespace ObmeVex.Application.Cache
                     //集石
                     IEnumerable<FactoryProductGoldTypeItemEntity> goldTypeItems = bll.GetConditionGoldTypeItemByClient(data, TempData);
                     IEnumerable<FactoryProductCategoryEntity> categorys = bll.GetConditionCategoryByClient(data, TempData);
-                    IEnumerable<FlyFactoryProductTagEntity> tags = null;
-                    tags = bll.GetConditionTagItemByClient(data, TempData);
+                    IEnumerable<FlyFactoryProductTagEntity> tags = bll.GetConditionTagItemByClient(data, TempData);
                     resClientEntity = ClientConvert.ResToGetBaseData(factorys, null, goldTypeItems, categorys, tags, null, true);
                     resClientEntity.Classification =  bll.GetClassifications(data).ToList();
                 }
@@ -174,8 +173,7 @@ namespace ObmeVex.Application.Cache
 
                 IEnumerable<CategoryItem> categoryItems = bll.GetConditionCategoryItemByClient(data);
                 
-                IEnumerable<FlyFactoryProductTagEntity> tags = null;
-                tags = bll.GetConditionTagItemByClient(data, TempData);
+                IEnumerable<FlyFactoryProductTagEntity> tags = bll.GetConditionTagItemByClient(data, TempData);
                 resClientEntity = ClientConvert.ResToGetBaseData(factorys, null, goldTypeItems, categorys, tags, null, true);
                 resClientEntity.Classification = bll.GetClassifications(data).ToList();
                 resClientEntity.CategoryItem = categoryItems.ToList();
