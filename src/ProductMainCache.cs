@@ -127,11 +127,11 @@ namespace ObmeVex.Application.Cache
                 }
                 else if (data.ChannelId == EnumChannel.RingId) {
                     //戒指
-                    IEnumerable<TempStockRing> tempTest = bll.GetCommonDataRing(data);
-                    List<IGrouping<string, TempStockRing>> goldList = tempTest.GroupBy(x => x.GoldTypeName).OrderBy(x => x.Key).ToList();
-                    List<IGrouping<string, TempStockRing>> categoryList =  tempTest.GroupBy(x => x.CategoryName).OrderBy(x => x.Key).ToList();
-                    List<IGrouping<string, TempStockRing>> sizeList = tempTest.GroupBy(x => x.Size).OrderBy(x => x.Key).ToList();
-                    List<IGrouping<string, TempStockRing>> mainstonesizeList = tempTest.GroupBy(x => x.MainStoneSize).OrderBy(x => x.Key).ToList();
+                    IEnumerable<TempStockRing> ringData = bll.GetCommonDataRing(data);
+                    List<IGrouping<string, TempStockRing>> goldList = ringData.GroupBy(x => x.GoldTypeName).OrderBy(x => x.Key).ToList();
+                    List<IGrouping<string, TempStockRing>> categoryList =  ringData.GroupBy(x => x.CategoryName).OrderBy(x => x.Key).ToList();
+                    List<IGrouping<string, TempStockRing>> sizeList = ringData.GroupBy(x => x.Size).OrderBy(x => x.Key).ToList();
+                    List<IGrouping<string, TempStockRing>> mainstonesizeList = ringData.GroupBy(x => x.MainStoneSize).OrderBy(x => x.Key).ToList();
 
                     resClientEntity = ClientConvert.ResToSearchStockRing(factorys, goldList, categoryList, sizeList, mainstonesizeList);
                 }
@@ -181,11 +181,11 @@ namespace ObmeVex.Application.Cache
             else if (data.ChannelId == EnumChannel.RingId)
             {
                 //戒指
-                IEnumerable<TempStockRing> tempTest = bll.GetCommonDataRing(data);
-                List<IGrouping<string, TempStockRing>> goldList = tempTest.GroupBy(x => x.GoldTypeName).OrderBy(x => x.Key).ToList();
-                List<IGrouping<string, TempStockRing>> categoryList = tempTest.GroupBy(x => x.CategoryName).OrderBy(x => x.Key).ToList();
-                List<IGrouping<string, TempStockRing>> sizeList = tempTest.GroupBy(x => x.Size).OrderBy(x => x.Key).ToList();
-                List<IGrouping<string, TempStockRing>> mainstonesizeList = tempTest.GroupBy(x => x.MainStoneSize).OrderBy(x => x.Key).ToList();
+                IEnumerable<TempStockRing> ringData = bll.GetCommonDataRing(data);
+                List<IGrouping<string, TempStockRing>> goldList = ringData.GroupBy(x => x.GoldTypeName).OrderBy(x => x.Key).ToList();
+                List<IGrouping<string, TempStockRing>> categoryList = ringData.GroupBy(x => x.CategoryName).OrderBy(x => x.Key).ToList();
+                List<IGrouping<string, TempStockRing>> sizeList = ringData.GroupBy(x => x.Size).OrderBy(x => x.Key).ToList();
+                List<IGrouping<string, TempStockRing>> mainstonesizeList = ringData.GroupBy(x => x.MainStoneSize).OrderBy(x => x.Key).ToList();
 
                 resClientEntity = ClientConvert.ResToSearchStockRing(factorys, goldList, categoryList, sizeList, mainstonesizeList);
             }
